@@ -36,8 +36,8 @@ public static class Ride {
 		bike.frontWheel = Part("FrontWheel", parts, 1);
 		bike.rearFork = Part("RearFork", parts, -0.6f);
 		bike.rearWheel = Part("RearWheel", parts, -1);
-		bike.rider = Part("Rider", parts, 0);
-		bike.spine = Part("Spine", bike.rider.transform, 0);
+		bike.rider = Part("Rider", parts, 0, true);
+		bike.spine = Part("Spine", bike.rider.transform, 0, true);
 		bike._Anchors = new[] { Joint<ConfigurableJoint>("HandL", bike.spine), Joint<ConfigurableJoint>("HandR", bike.spine) };
 		bike._Calves = new[] { Joint<CharacterJoint>("CalfL", bike.rider), Joint<CharacterJoint>("CalfR", bike.rider) };
 		foreach (ConfigurableJoint anchor in bike._Anchors)
@@ -53,16 +53,16 @@ public static class Ride {
 		return obj.AddComponent<T>();
 	}
 
-	// A Rigidbody with a Collider, x ahead of its parent; the rider and its ragdoll parts are kinematic.
-	static Rigidbody Part(string name, Transform parent, float x){
+	// A Rigidbody with a Collider, x ahead of its parent; kinematic for the rider and its ragdoll parts.
+	static Rigidbody Part(string name, Transform parent, float x, bool kinematic = false){
 		Rigidbody part = Add<Rigidbody>(name, parent);
 		part.gameObject.AddComponent<Collider>();
 		part.transform.localPosition = new Vector3(x, 0, 0);
-		part.isKinematic = parent.name != "Motorcycle";
+		part.isKinematic = kinematic;
 		return part;
 	}
 
-	static T Joint<T>(string name, Rigidbody parent) where T : Component, new() => Part(name, parent.transform, 0).gameObject.AddComponent<T>();
+	static T Joint<T>(string name, Rigidbody parent) where T : Component, new() => Part(name, parent.transform, 0, true).gameObject.AddComponent<T>();
 
 	/// <summary>Plays one line: keys held for some frames, or a field or message for a scene object.</summary>
 	public static string Play(string line){

@@ -93,13 +93,14 @@ namespace UnityEngine {
 	public static class PlayerLoop {
 		public static void Frame(IEnumerable<KeyCode> keys) {
 			Input.Hold(keys);
-			var scripts = GameObject.all.Where(obj => obj.activeSelf).SelectMany(obj => obj.GetComponents<MonoBehaviour>()).ToArray();
+			var active = GameObject.all.Where(obj => obj.activeSelf).ToArray();
+			var scripts = active.SelectMany(obj => obj.GetComponents<MonoBehaviour>()).ToArray();
 			foreach (var script in scripts.Where(script => !script.started)) {
 				script.started = true;
 				script.Call("Start");
 			}
 			Each(scripts, "FixedUpdate");
-			foreach (var body in GameObject.all.Where(obj => obj.activeSelf).SelectMany(obj => obj.GetComponents<Rigidbody>()))
+			foreach (var body in active.SelectMany(obj => obj.GetComponents<Rigidbody>()))
 				body.Step();
 			Time.time += Time.deltaTime;
 			Each(scripts, "Update");

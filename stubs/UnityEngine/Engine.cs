@@ -16,7 +16,8 @@ namespace UnityEngine {
 		public GameObject gameObject;
 		public Transform transform => gameObject.transform;
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
+		public T[] GetComponentsInChildren<T>() =>
+			gameObject.GetComponents<T>().Concat(transform.children.SelectMany(child => child.GetComponentsInChildren<T>())).ToArray();
 	}
 
 	public class GameObject : Object {
@@ -32,7 +33,7 @@ namespace UnityEngine {
 		}
 
 		public T AddComponent<T>() where T : Component, new() {
-			var component = new T { gameObject = this, name = name };
+			var component = new T { gameObject = this };
 			components.Add(component);
 			(component as MonoBehaviour)?.Call("Awake");
 			return component;
@@ -40,8 +41,6 @@ namespace UnityEngine {
 
 		public T GetComponent<T>() => GetComponents<T>().FirstOrDefault();
 		public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-		public T[] GetComponentsInChildren<T>() =>
-			GetComponents<T>().Concat(transform.children.SelectMany(child => child.GetComponentsInChildren<T>())).ToArray();
 		public void SetActive(bool value) => activeSelf = value;
 
 		string path => (transform.parent ? transform.parent.gameObject.path + "/" : "") + name;

@@ -259,7 +259,6 @@ public class Motorcycle_Controller : MonoBehaviour {
 			}
 			
 			// Rotate character
-			Vector3 calfRotation = Vector3.zero;
 			if (crouch)
 			{
 				 // The knee limit ramps at 100 per second toward 50, and the hand angle moves
@@ -389,7 +388,7 @@ public class Motorcycle_Controller : MonoBehaviour {
 	{
 		if (isControllable)
 		{
-			smooth = Mathf.Clamp(Time.deltaTime * body.velocity.sqrMagnitude * 1, 0.5f , 1);
+			smooth = Mathf.Clamp(Time.deltaTime * body.velocity.sqrMagnitude, 0.5f , 1);
 			if (accelerate)
 			{
 				// Each step adds impulse torque only while spin is below the boosted cap. With

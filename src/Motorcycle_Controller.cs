@@ -6,7 +6,7 @@ public class Motorcycle_Controller : MonoBehaviour {
 	public static Motorcycle_Controller Instance;
 	GameObject menuGui;
 	public bool forMobile;
-	float fixedTime;
+	float nextOllieTime;
 	public bool crash;
 	public bool crashed;
 	public bool frontGround;
@@ -477,9 +477,9 @@ public class Motorcycle_Controller : MonoBehaviour {
 	public void Ollie()
 	{
 		// This is a one second cooldown between hops.
-		if (Time.time > fixedTime)
+		if (Time.time > nextOllieTime)
 		{
-			fixedTime = Time.time + 1;
+			nextOllieTime = Time.time + 1;
 			body.AddForce(  Vector3.up * 1000);
 		}
 	}
